@@ -306,7 +306,7 @@ namespace SwmAnimation
             {
                 // The path is relative, so the swim folder must sit under the current working
                 // directory.
-                z[j] = Image.FromFile("swim\\ssswmy" + Strings.LTrim(Conversion.Str(j)) + ".bmp");
+                z[j] = Image.FromFile("swim/ssswmy" + Strings.LTrim(Conversion.Str(j)) + ".bmp");
                 j = checked(j + 1);
             }
             while (j <= 12);
