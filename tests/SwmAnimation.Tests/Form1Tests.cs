@@ -65,8 +65,8 @@ namespace SwmAnimation.Tests
         [Fact]
         public void PlayBackShowsTheFrameOfEachOddReadingAndRereadsTheFileNextRun()
         {
-            // Reading 7 gives frame 5, 9 one past 12, 11 frame 0, held to 1, 13 frame 5 again, and 15 is
-            // over 120; the rest give Int(50) / 16, rounded to frame 3.
+            // Reading 7 gives frame 5, 9 one past 12, 11 frame 0, held to 1, 13 frame 5 again,
+            // and 15 is over 120; the rest give Int(50) / 16, rounded to frame 3.
             var cases = new float[501];
             for (int n = 1; n <= 500; n++) cases[n] = 50;
             cases[7] = 20; cases[9] = -200; cases[11] = 100; cases[13] = 20; cases[15] = 150;
