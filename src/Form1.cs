@@ -384,21 +384,27 @@ namespace SwmAnimation
                     return;
                 }
                 // D is indexed from 1 to 500; slot 0 is never filled. The file must hold at least
-                // 500 lines or LineInput fails mid-read and the file number stays open.
+                // 500 lines or LineInput fails mid-read; the file number is closed all the same.
                 i = 1;
-                do
+                try
                 {
-                    D[i] = Conversions.ToSingle(FileSystem.LineInput(1));
-                    // Readings are capped at 120 so the frame formula below never goes far below
-                    // frame 1; values below the cap are kept, including negatives.
-                    if (D[i] > 120f)
+                    do
                     {
-                        D[i] = 120f;
+                        D[i] = Conversions.ToSingle(FileSystem.LineInput(1));
+                        // Readings are capped at 120 so the frame formula below never goes far below
+                        // frame 1; values below the cap are kept, including negatives.
+                        if (D[i] > 120f)
+                        {
+                            D[i] = 120f;
+                        }
+                        i = checked(i + 1);
                     }
-                    i = checked(i + 1);
+                    while (i <= 500);
                 }
-                while (i <= 500);
-                FileSystem.FileClose(1);
+                finally
+                {
+                    FileSystem.FileClose(1);
+                }
                 swim = 1;
             }
             // Each tick advances two readings, so starting from 5 the run shows the odd readings

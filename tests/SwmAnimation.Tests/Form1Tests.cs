@@ -96,7 +96,7 @@ namespace SwmAnimation.Tests
         }
 
         [Fact]
-        public void PlayBackWithoutReadingsFileRetriesEachTickUntilTheFileIsThere()
+        public void PlayBackWithoutAFullReadingsFileRetriesUntilTheFullFileIsThere()
         {
             File.Delete(Readings);
             using (var form = new Form1())
@@ -106,6 +106,11 @@ namespace SwmAnimation.Tests
                 Tick(form);
                 Tick(form);
                 Assert.Equal(5, form.j);
+                Assert.Equal(0, form.swim);
+
+                // A short file fails the read, but is closed, so the full file opens next tick.
+                File.WriteAllLines(Readings, new[] { "1", "2", "3" });
+                Assert.Throws<TargetInvocationException>(() => Tick(form));
                 Assert.Equal(0, form.swim);
 
                 WriteReadings(n => n);
