@@ -109,6 +109,7 @@ namespace SwmAnimation.Tests
                 Assert.Equal(0, form.swim);
 
                 // A short file fails the read, but is closed, so the full file opens next tick.
+                Directory.CreateDirectory("c:/temp");
                 File.WriteAllLines(Readings, new[] { "1", "2", "3" });
                 Assert.Throws<TargetInvocationException>(() => Tick(form));
                 Assert.Equal(0, form.swim);
