@@ -14,10 +14,10 @@ namespace SwmAnimation.Tests
         // With MONO_IOMAP=all the program's c:\temp\diff.dat is this path under the working folder.
         const string Readings = "c:/temp/diff.dat";
 
-        static void WriteReadings(Func<int, float> reading)
+        static void WriteReadings(Func<int, float> reading, int count = 500)
         {
             Directory.CreateDirectory("c:/temp");
-            File.WriteAllLines(Readings, Enumerable.Range(1, 500).Select(n => reading(n).ToString()));
+            File.WriteAllLines(Readings, Enumerable.Range(1, count).Select(n => reading(n).ToString()));
         }
 
         static void Tick(Form1 form) =>
@@ -109,8 +109,7 @@ namespace SwmAnimation.Tests
                 Assert.Equal(0, form.swim);
 
                 // A short file fails the read, but is closed, so the full file opens next tick.
-                Directory.CreateDirectory("c:/temp");
-                File.WriteAllLines(Readings, new[] { "1", "2", "3" });
+                WriteReadings(n => n, 3);
                 Assert.Throws<TargetInvocationException>(() => Tick(form));
                 Assert.Equal(0, form.swim);
 
