@@ -324,18 +324,14 @@ namespace SwmAnimation
         private void HScrollBar1_Scroll(object sender, ScrollEventArgs e)
         {
             Graphics graphics = PictureBox1.CreateGraphics();
-            Graphics graphics2 = graphics;
-            Image image = PictureBox1.Image;
             checked
             {
                 // Destination and source rectangles have the same size, so the picture is copied
                 // unscaled, offset by the scroll positions; the scroll bar thickness is subtracted
                 // to leave room for the bars.
-                Rectangle rectangle = new Rectangle(0, 0, PictureBox1.Width - HScrollBar1.Height, PictureBox1.Height - VScrollBar1.Width);
-                Rectangle rectangle2 = rectangle;
-                rectangle = new Rectangle(HScrollBar1.Value, VScrollBar1.Value, PictureBox1.Width - HScrollBar1.Height, PictureBox1.Height - VScrollBar1.Width);
-                Rectangle rectangle3 = rectangle;
-                graphics2.DrawImage(image, rectangle2, rectangle3, GraphicsUnit.Pixel);
+                Rectangle destination = new Rectangle(0, 0, PictureBox1.Width - HScrollBar1.Height, PictureBox1.Height - VScrollBar1.Width);
+                Rectangle source = new Rectangle(HScrollBar1.Value, VScrollBar1.Value, PictureBox1.Width - HScrollBar1.Height, PictureBox1.Height - VScrollBar1.Width);
+                graphics.DrawImage(PictureBox1.Image, destination, source, GraphicsUnit.Pixel);
             }
         }
 
@@ -345,15 +341,11 @@ namespace SwmAnimation
         private void VScrollBar1_Scroll(object sender, ScrollEventArgs e)
         {
             Graphics graphics = PictureBox1.CreateGraphics();
-            Graphics graphics2 = graphics;
-            Image image = PictureBox1.Image;
             checked
             {
-                Rectangle rectangle = new Rectangle(0, 0, PictureBox1.Width - HScrollBar1.Height, PictureBox1.Height - VScrollBar1.Width);
-                Rectangle rectangle2 = rectangle;
-                rectangle = new Rectangle(HScrollBar1.Value, VScrollBar1.Value, PictureBox1.Width - HScrollBar1.Height, PictureBox1.Height - VScrollBar1.Width);
-                Rectangle rectangle3 = rectangle;
-                graphics2.DrawImage(image, rectangle2, rectangle3, GraphicsUnit.Pixel);
+                Rectangle destination = new Rectangle(0, 0, PictureBox1.Width - HScrollBar1.Height, PictureBox1.Height - VScrollBar1.Width);
+                Rectangle source = new Rectangle(HScrollBar1.Value, VScrollBar1.Value, PictureBox1.Width - HScrollBar1.Height, PictureBox1.Height - VScrollBar1.Width);
+                graphics.DrawImage(PictureBox1.Image, destination, source, GraphicsUnit.Pixel);
             }
         }
 
