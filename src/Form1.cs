@@ -411,7 +411,7 @@ namespace SwmAnimation
             // Worked example: D[j]=20 gives Int(80)/16 = 5, so frame 5; D[j]=-100 gives 200/16 =
             // 12.5, which rounds to 12. Values of 120 and above give -20/16, rounded to -1, then
             // clamped to frame 1.
-            k = checked((int)Math.Round(Conversions.ToSingle(Conversion.Int(-1f * D[j] + 100f) / 16f)));
+            k = checked((int)Math.Round(Conversion.Int(-1f * D[j] + 100f) / 16f));
             Label2.Text = Conversion.Str(D[j]);
             if (k > 12)
             {
