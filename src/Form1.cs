@@ -367,10 +367,8 @@ namespace SwmAnimation
                 {
                     FileSystem.FileOpen(1, "c:\\temp\\diff.dat", OpenMode.Input);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ProjectData.SetProjectError(ex);
-                    ProjectData.ClearProjectError();
                     // If the file cannot be opened the tick returns with swim still 0, so every
                     // later tick retries the open while the timer runs.
                     return;
